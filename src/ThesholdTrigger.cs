@@ -7,7 +7,7 @@ public class ThesholdTrigger : MonoBehaviour
     [SerializeField] FrequencyBandName bandName;
     [SerializeField] float threshold;
     public UnityEvent OnTrigger;
-    private AudioSpectrum audioSpectrum;
+    [SerializeField] private AudioSpectrum audioSpectrum;
     // Update is called once per frame
     void Update()
     {

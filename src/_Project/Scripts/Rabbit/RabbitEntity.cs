@@ -47,6 +47,7 @@ namespace _Project.Scripts.Rabbit
         {
             _player.canMove = true;
             SoundManager.Instance.MusicLoop.KillNoise();
+            SoundManager.Instance.MusicLoop.SetPauseAmb(false);
             ParticleSystem_FogAvoidPlayer.Instances.ForEach(p => p.ReturnView());
             await _sprite.DOFade(0f, duration: 0.2f).SetEase(Ease.OutQuad).AsyncWaitForCompletion();
         }

@@ -48,7 +48,7 @@ namespace _Project.Scripts.osu_.Align
         /// Returns x and y as the position and z as a rotation in degrees. Rotation stays 0 unless
         /// getRot is set and a fallback happened within the last convergence seconds.
         /// </summary>
-        public Vector3 GetNextPosition(bool getRot)
+        public Vector3 GetNextPosition(bool getRot = false)
         {
             if (!initialized)
                 Initialize();

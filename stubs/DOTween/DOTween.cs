@@ -1,8 +1,8 @@
 // Stand-in for DOTween (DG.Tweening): tweens that the frame loop advances in game time with the
 // real ease curves (OutQuad when none is set). A tween takes its start value when it first runs, in
-// the order tweens were made; OnComplete and AsyncWaitForCompletion fire when it ends, Kill stops
-// it, and a tween whose target was destroyed is killed. DG.Tweening.Core, Plugins and
-// Plugins.Options are only namespaces here.
+// the order tweens were made; one made while tweens run (in an OnComplete) first runs next frame.
+// OnComplete and AsyncWaitForCompletion fire when it ends, Kill stops it, and a tween whose target
+// was destroyed is killed. DG.Tweening.Core, Plugins and Plugins.Options are only namespaces here.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -72,8 +72,8 @@ namespace DG.Tweening
 
 		internal static void Tick(float deltaTime)
 		{
-			for (int i = 0; i < all.Count; i++)
-				if (all[i].active) all[i].Step(deltaTime);
+			foreach (var tween in all.ToArray())
+				if (tween.active) tween.Step(deltaTime);
 			all.RemoveAll(t => !t.active);
 		}
 

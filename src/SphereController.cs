@@ -170,8 +170,9 @@ public class SphereController : MonoBehaviour
     }
     private void RemoveColor(Color oldColor)
     {
-        // Removes only the first entry equal to the given colour. Duplicates stay.
-        insideColors.Remove(oldColor);
+        // Removes the first entry equal to the colour's saturated form, as AddColor stored it.
+        // Duplicates stay.
+        insideColors.Remove(ForceColorful(oldColor));
         RecalculateAccumulatedColor();
     }
     private void RecalculateAccumulatedColor()

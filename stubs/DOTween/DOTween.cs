@@ -14,7 +14,7 @@ namespace DG.Tweening
 {
 	public delegate void TweenCallback();
 
-	public enum Ease { Unset, InSine, OutSine, InOutSine, InQuad, OutQuad, InExpo, OutExpo, OutBack }
+	public enum Ease { InSine, OutSine, InOutSine, InQuad, OutQuad, InExpo, OutExpo, OutBack }
 
 	public class Tween
 	{

@@ -127,9 +127,9 @@ namespace FMOD
 
 namespace FMOD.Studio
 {
-	public enum STOP_MODE { ALLOWFADEOUT, IMMEDIATE }
+	public enum STOP_MODE { ALLOWFADEOUT }
 
-	public enum PLAYBACK_STATE { PLAYING, SUSTAINING, STOPPED, STARTING, STOPPING }
+	public enum PLAYBACK_STATE { PLAYING, STOPPED, STOPPING }
 
 	internal sealed class Sound
 	{

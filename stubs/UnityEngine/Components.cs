@@ -20,7 +20,6 @@ namespace UnityEngine
 	public abstract class Collider : Component
 	{
 		public bool isTrigger;
-		public Vector3 center;
 		internal abstract void Bounds(out Vector3 centre, out Vector3 extents);
 	}
 
@@ -30,7 +29,7 @@ namespace UnityEngine
 
 		internal override void Bounds(out Vector3 centre, out Vector3 extents)
 		{
-			centre = transform.TransformPoint(center);
+			centre = transform.position;
 			var s = transform.lossyScale;
 			extents = new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), Math.Abs(size.z * s.z)) / 2;
 		}
@@ -42,7 +41,7 @@ namespace UnityEngine
 
 		internal override void Bounds(out Vector3 centre, out Vector3 extents)
 		{
-			centre = transform.TransformPoint(center);
+			centre = transform.position;
 			var s = transform.lossyScale;
 			float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
 			extents = new Vector3(r, r, r);
@@ -101,7 +100,7 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60;
+		const float FieldOfView = 60;
 
 		public static Camera main => Engine.objects.Where(g => g.activeInHierarchy && g.CompareTag("MainCamera"))
 			.Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
@@ -109,7 +108,7 @@ namespace UnityEngine
 		/// <summary>Perspective: z is the distance in front of the camera.</summary>
 		public Vector3 ScreenToWorldPoint(Vector3 p)
 		{
-			float half = MathF.Tan(fieldOfView * Mathf.Deg2Rad / 2) * p.z / (Screen.height / 2f);
+			float half = MathF.Tan(FieldOfView * Mathf.Deg2Rad / 2) * p.z / (Screen.height / 2f);
 			var local = new Vector3((p.x - Screen.width / 2f) * half, (p.y - Screen.height / 2f) * half, p.z);
 			return transform.position + transform.rotation * local;
 		}

@@ -151,7 +151,7 @@ namespace UnityEngine
 		Vector3 scale = Vector3.one;
 
 		public Transform parent => parentTransform;
-		public Transform root => parentTransform is null ? this : parentTransform.root;
+		internal Transform root => parentTransform is null ? this : parentTransform.root;
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public Vector3 localPosition { get => local; set => local = value; }
@@ -170,7 +170,7 @@ namespace UnityEngine
 			set => localTurn = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
 		}
 
-		public Vector3 lossyScale
+		internal Vector3 lossyScale
 		{
 			get
 			{
@@ -179,9 +179,9 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3 TransformPoint(Vector3 point) => position + rotation * Scaled(point, lossyScale, false);
+		internal Vector3 TransformPoint(Vector3 point) => position + rotation * Scaled(point, lossyScale, false);
 
-		public Vector3 InverseTransformPoint(Vector3 point) => Scaled(Quaternion.Inverse(rotation) * (point - position), lossyScale, true);
+		internal Vector3 InverseTransformPoint(Vector3 point) => Scaled(Quaternion.Inverse(rotation) * (point - position), lossyScale, true);
 
 		static Vector3 Scaled(Vector3 v, Vector3 s, bool divide) =>
 			divide ? new Vector3(v.x / s.x, v.y / s.y, v.z / s.z) : new Vector3(v.x * s.x, v.y * s.y, v.z * s.z);

@@ -14,7 +14,7 @@ using UnityEngine.UI;
 
 static class Program
 {
-	const string Help = "commands: press KEY | hold KEY SECONDS | mouse X Y | click X Y | wait SECONDS | look | quit";
+	const string Help = "commands: press KEY[+KEY] | hold KEY[+KEY] SECONDS | mouse X Y | click X Y | wait SECONDS | look | quit";
 	static readonly Dictionary<object, string> shown = new Dictionary<object, string>();
 	static readonly Dictionary<object, string> heard = new Dictionary<object, string>();
 	static int scene = -1;
@@ -54,10 +54,10 @@ static class Program
 		switch (verb)
 		{
 			case "press":
-				Hold(Key(args[0]), 1);
+				Hold(Keys(args[0]), 1);
 				break;
 			case "hold":
-				Hold(Key(args[0]), Frames(args[1]));
+				Hold(Keys(args[0]), Frames(args[1]));
 				break;
 			case "mouse":
 				Engine.Mouse(Number(args[0]), Number(args[1]));
@@ -65,7 +65,7 @@ static class Program
 				break;
 			case "click":
 				Engine.Mouse(Number(args[0]), Number(args[1]));
-				Hold(KeyCode.Mouse0, 1);
+				Hold(new[] { KeyCode.Mouse0 }, 1);
 				break;
 			case "wait":
 				Step(Frames(args[0]));
@@ -85,12 +85,13 @@ static class Program
 	static float Number(string word) => float.Parse(word, CultureInfo.InvariantCulture);
 	static int Frames(string seconds) => Math.Max(1, (int)Math.Round(Number(seconds) / Engine.FrameTime));
 	static KeyCode Key(string name) => Enum.TryParse<KeyCode>(name, true, out var key) ? key : throw new FormatException();
+	static KeyCode[] Keys(string names) => names.Split('+').Select(Key).ToArray();
 
-	static void Hold(KeyCode key, int frames)
+	static void Hold(KeyCode[] keys, int frames)
 	{
-		Engine.Key(key, true);
+		foreach (var key in keys) Engine.Key(key, true);
 		Step(frames);
-		Engine.Key(key, false);
+		foreach (var key in keys) Engine.Key(key, false);
 	}
 
 	static void Step(int frames)

@@ -31,6 +31,7 @@ public class SphereController : MonoBehaviour
     private Vector3 direction;
     private float timer;
     private bool isReleasing;
+    private bool isWaitingRelease;
     private float releaseTimer;
     private Camera cam;
     private TextMeshPro bigTMP;
@@ -126,10 +127,13 @@ public class SphereController : MonoBehaviour
             move = Vector3.Lerp(move,magnetMove,t*0.4f);
         }
 
-        // The release only starts after a wait of twice releaseTime.
-        if(distance<releaseDistance){
+        // The release only starts after a wait of twice releaseTime, one wait at a time, and only
+        // if the piece is still within releaseDistance when it ends.
+        if(distance<releaseDistance && !isWaitingRelease){
+            isWaitingRelease=true;
             await UniTask.Delay(System.TimeSpan.FromSeconds(releaseTime*2));
-            if(distance>releaseDistance) return;
+            isWaitingRelease=false;
+            if((bigSphere.position-transform.position).magnitude>releaseDistance) return;
             isReleasing=true;
             releaseTimer=releaseTime;
         }

@@ -112,25 +112,32 @@ public class EffectTests : World
 		var pulled = Piece(-2.5f, "magnetStrength", 20);
 		var released = Piece(.5f, "releaseTime", .5f, "releaseForce", 4);
 		var text = Text(released.gameObject, Color.white);
+		var mark = Make("Mark", -6, 3.5f);
+		var escaper = Piece(-6, "releaseTime", .5f);
+		escaper.position = new Vector3(-6, 3, 0);
+		Engine.Set(escaper.GetComponent<SphereController>(), "bigSphere", mark.transform);
 		Vector3 Velocity(Transform piece) => piece.GetComponent<Rigidbody>().linearVelocity;
 		Engine.Frame(3);
 		Assert.True(Velocity(pulled).x > 4);
 		var wander = Velocity(wanderer);
 		Assert.Equal(2, wander.magnitude, 3);
 		Assert.Equal(0, wander.z);
+		mark.transform.position = new Vector3(-6, -20, 0);
 		Engine.Run(.9f);
 		Assert.Equal(wander, Velocity(wanderer));
-		Assert.Equal(new Vector3(.5f, 0, 0), released.position);
+		Assert.True(released.position.magnitude < 1.2f);
 		Assert.Equal(Color.white, text.color);
 		Engine.Run(.4f);
 		Assert.NotEqual(wander, Velocity(wanderer));
-		var x = released.position.x;
+		Near(released.position.normalized * 4, Velocity(released));
+		Assert.Equal(2, Velocity(escaper).magnitude, 3);
 		Engine.Run(.25f);
-		Near(new Vector3(x + 1, 0, 0), released.position, .1f);
+		var back = Velocity(released);
+		Assert.True(released.position.x * back.x + released.position.y * back.y < 0);
 		Assert.NotEqual(Color.white, text.color);
 		Assert.True(new[] { text.color.r, text.color.g, text.color.b }.Max() < .65f);
 		Engine.Run(5);
-		foreach (var piece in new[] { wanderer, pulled, released })
+		foreach (var piece in new[] { wanderer, pulled, released, escaper })
 		{
 			var c = piece.GetComponent<SphereController>();
 			Assert.InRange(piece.position.x, c.boundsX.x - .1f, c.boundsX.y + .1f);

@@ -3,6 +3,7 @@ using _Project.Scripts.Dialog;
 using _Project.Scripts.Managers;
 using EvolveGames;
 using FMOD.Studio;
+using FMODUnity;
 using SmnStyleHardline.Core;
 using TMPEffects.Components;
 using TMPro;
@@ -66,7 +67,7 @@ public class FlowTests : World
 		Load(0);
 		Engine.Run(1.2f);
 		var click = Find<TextMeshProUGUI>("XClick");
-		Assert.Equal("(3x)", click.text);
+		Assert.Equal("(4x)", click.text);
 		Assert.Equal(1f, click.color.a, 3);
 		var seen = new[] { KeyCode.Space, KeyCode.Mouse0, KeyCode.Space, KeyCode.Space }.Select(key =>
 		{
@@ -135,8 +136,9 @@ public class FlowTests : World
 		Assert.Equal(PLAYBACK_STATE.STOPPED, State(steps));
 		Assert.Equal(2f, Parameter(steps, "Speed"), 1);
 		Engine.Key(KeyCode.W, true);
-		Engine.Frame();
+		Engine.Frame(2);
 		Assert.Equal(PLAYBACK_STATE.PLAYING, State(Sound(Scenes.Footsteps)));
+		Assert.DoesNotContain(steps, RuntimeManager.Created);
 	}
 
 	[Fact]
@@ -158,6 +160,7 @@ public class FlowTests : World
 		Assert.Equal(PLAYBACK_STATE.PLAYING, State(Sound(Scenes.Songs[0])));
 		ambience.getPaused(out var paused);
 		Assert.True(paused);
+		new GameObject("Stone", typeof(BoxCollider)).transform.position = rabbit.position;
 
 		Engine.Run(32);
 		Assert.True(player.canMove);

@@ -151,6 +151,8 @@ public class RhythmTests : World
 		Assert.Equal(360f, positioner.GetNextPosition(true).z);
 		Engine.Run(0.5f);
 		Assert.Equal(180f, positioner.GetNextPosition(true).z, 0);
+		((RectTransform)positioner.transform).sizeDelta = new Vector2(1000, 1000);
+		Assert.Equal(360f, positioner.GetNextPosition(true).z);
 		Assert.Equal(0f, positioner.GetNextPosition().z);
 	}
 
@@ -169,6 +171,8 @@ public class RhythmTests : World
 		Assert.True(hit.transform.GetChild(1).GetChild(1).gameObject.activeSelf);
 		Assert.Contains("click", hit.GetComponentInChildren<HitController>().GetComponent<Animator>().Triggers);
 		Assert.Contains("click", hit.transform.GetChild(0).GetComponent<Animator>().Triggers);
+		Engine.Run(0.2f);
+		Click(hit);
 		Engine.Run(0.5f);
 		Assert.Equal(0.85f, Health, 3);
 

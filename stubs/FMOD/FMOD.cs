@@ -1,7 +1,8 @@
 // Stand-in for FMOD for Unity (FMOD, FMOD.Studio, FMODUnity). The banks are events that the host or
 // a test registers by path (RuntimeManager.AddEvent: length in ms, looping, and for music its
 // spectrum over time). An EventInstance starts, stops, pauses, keeps its parameters, advances its
-// timeline with game time and reports its playback state. The master channel group's FFT DSP
+// timeline with game time and reports its playback state; a released one is destroyed at the next
+// update once it is stopped. The master channel group's FFT DSP
 // answers parameter 4 with a DSP_PARAMETER_FFT in unmanaged memory, window size / 2 bins, summed
 // from the events playing. Creating an unknown event throws, as FMOD for Unity does.
 using System;
@@ -50,6 +51,13 @@ namespace FMOD
 			dsp.fft.attached = true;
 			return RESULT.OK;
 		}
+
+		public RESULT removeDSP(DSP dsp)
+		{
+			if (dsp.fft is null) return RESULT.ERR_INVALID_HANDLE;
+			dsp.fft.attached = false;
+			return RESULT.OK;
+		}
 	}
 
 	public struct DSP
@@ -69,6 +77,13 @@ namespace FMOD
 			length = 0;
 			if (fft is null || index != 4) return RESULT.ERR_INVALID_HANDLE;
 			if (fft.attached) data = fft.Write(out length);
+			return RESULT.OK;
+		}
+
+		public RESULT release()
+		{
+			if (fft is null) return RESULT.ERR_INVALID_HANDLE;
+			fft.Free();
 			return RESULT.OK;
 		}
 	}
@@ -99,6 +114,12 @@ namespace FMOD
 				for (int b = 0; b < bins; b++) spectrum[b] += voice.sound.spectrum((int)voice.position, b * SampleRate / window);
 			Marshal.Copy(spectrum, 0, buffer + head, bins);
 			return buffer;
+		}
+
+		internal void Free()
+		{
+			if (size > 0) Marshal.FreeHGlobal(buffer);
+			size = 0;
 		}
 	}
 
@@ -144,7 +165,7 @@ namespace FMOD.Studio
 		internal Sound sound;
 		internal double position;
 		internal PLAYBACK_STATE state = PLAYBACK_STATE.STOPPED;
-		internal bool paused;
+		internal bool paused, released;
 		internal ATTRIBUTES_3D attributes;
 		internal readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
 		internal bool Audible => state == PLAYBACK_STATE.PLAYING && !paused && sound.spectrum != null;
@@ -198,6 +219,7 @@ namespace FMOD.Studio
 		});
 
 		public RESULT stop(STOP_MODE mode) => Use(v => v.state = PLAYBACK_STATE.STOPPED);
+		public RESULT release() => Use(v => v.released = true);
 		public RESULT setPaused(bool paused) => Use(v => v.paused = paused);
 		public RESULT set3DAttributes(ATTRIBUTES_3D attributes) => Use(v => v.attributes = attributes);
 		public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false) => Use(v => v.parameters[name] = value);
@@ -247,7 +269,7 @@ namespace FMODUnity
 	{
 		static readonly Dictionary<string, Sound> banks = new Dictionary<string, Sound>();
 
-		/// <summary>Every event instance created, in order.</summary>
+		/// <summary>Every event instance created and not yet destroyed by release, in order.</summary>
 		public static readonly List<EventInstance> Created = new List<EventInstance>();
 
 		public static FMOD.System CoreSystem => new FMOD.System();
@@ -264,7 +286,11 @@ namespace FMODUnity
 			return instance;
 		}
 
-		internal static void Advance(float deltaTime) => Created.ForEach(e => e.voice.Advance(deltaTime));
+		internal static void Advance(float deltaTime)
+		{
+			Created.RemoveAll(e => e.voice.released && e.voice.state == PLAYBACK_STATE.STOPPED);
+			Created.ForEach(e => e.voice.Advance(deltaTime));
+		}
 
 		internal static void Reset()
 		{

@@ -54,10 +54,9 @@ namespace _Project.Scripts.Rabbit
         
         private void OnTriggerEnter(Collider other)
         {
-            // _player is read before the tag check. A non-player collider overwrites it with null.
-            _player = other.GetComponent<PlayerController>();
             if (other.CompareTag("Player"))
             {
+                _player = other.GetComponent<PlayerController>();
                 ShowView();
             }
         }

@@ -47,10 +47,11 @@ namespace _Project.Scripts.Sound
             if (isMove && playerController.canMove)
             {
                 _footsteps.getPlaybackState(out var state);
-                // After a fade-out stop the instance cannot be restarted, so a new one is created.
-                // The old instance is not released.
+                // After a fade-out stop the instance cannot be restarted, so the old one is released
+                // and a new one is created.
                 if (state is PLAYBACK_STATE.STOPPED or PLAYBACK_STATE.STOPPING)
                 {
+                    _footsteps.release();
                     _footsteps = RuntimeManager.CreateInstance("event:/Player/Footsteps");
                     _footsteps.set3DAttributes(RuntimeUtils.To3DAttributes(gameObject));
                     _footsteps.start();

@@ -27,9 +27,8 @@ namespace _Project.Scripts.Common.EntryPoints
 
             // Alpha snaps to zero, then eases back in over one second.
             xClick.DOFade(0,0).OnComplete(()=>{xClick.DOFade(1,1).SetEase(Ease.OutExpo);});
-            xClick.text = "(3x)";
-            // Four presses are needed, because the label reads (3x) twice and the first press
-            // leaves it unchanged.
+            xClick.text = "(4x)";
+            // Four presses are needed, and the label counts them down to (0x).
             await UniTask.WaitUntil(()=>Input.GetKeyDown(KeyCode.Space)||Input.GetKeyDown(KeyCode.Mouse0));
             xClick.text = "(3x)";
             await UniTask.WaitUntil(()=>Input.GetKeyDown(KeyCode.Space)||Input.GetKeyDown(KeyCode.Mouse0));

@@ -84,7 +84,7 @@ namespace _Project.Scripts.osu_.Align
                 {
                     lastDirection = newDirection;
                     lastPosition = newPos;
-                    return newPos;
+                    return new Vector3(newPos.x, newPos.y, rotation);
                 }
 
                 Initialize();

@@ -118,6 +118,7 @@ namespace _Project.Scripts.osu_.Hit
                 _anim.SetTrigger("click");
                 paceAnim.SetTrigger("click");
                 _paceScaleTween.Kill();
+                _run = false;
                 if (!isTailed)
                 {
                     OsuController.Instance.RegenSlider(meh);

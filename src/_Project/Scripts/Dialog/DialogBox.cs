@@ -9,9 +9,9 @@ namespace _Project.Scripts.Dialog
 
         private void OnTriggerEnter(Collider other)
         {
+            if (!other.CompareTag("Player")) return;
             // An empty string is kept as is. Only null is replaced.
             if (message is null) message = "no message";
-            // Any collider fires this, not only the player.
             DialogController.Instance.ShowMessage(message);
         }
 

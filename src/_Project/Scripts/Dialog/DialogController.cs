@@ -11,6 +11,7 @@ namespace _Project.Scripts.Dialog
         public static DialogController Instance { get; private set; }
         
         private CanvasGroup _canvas;
+        private int _shown;
 
         private void Start()
         {
@@ -21,14 +22,16 @@ namespace _Project.Scripts.Dialog
 
         public async void ShowMessage(string text)
         {
+            var shown = ++_shown;
             message.text = "";
             _canvas.DOFade(1f, duration: 0.4f).SetEase(Ease.OutExpo);
             message.text = text;
             // Shows the text for 200 ms per character. For example, 10 characters stay for 2 s. A
-            // new message does not cancel an earlier pending fade.
+            // newer message takes over, so an earlier call neither fades nor clears it.
             await UniTask.Delay(text.Length*200);
+            if (shown != _shown) return;
             await _canvas.DOFade(0f, duration: 0.4f).SetEase(Ease.OutExpo).AsyncWaitForCompletion();
-            message.text = "";
+            if (shown == _shown) message.text = "";
         }
     }
 }

@@ -33,6 +33,12 @@ namespace _Project.Scripts.Sound
             _channelGroup.addDSP(0, _fft);
         }
 
+        private void OnDestroy()
+        {
+            _channelGroup.removeDSP(_fft);
+            _fft.release();
+        }
+
         void Update()
         {
             _fft.getParameterData(4, out var data, out var length);

@@ -27,7 +27,9 @@ namespace _Project.Scripts.Sound
                 3 => "event:/QTE Sound/The Last Efforts",
                 _ => level
             };
-            // A new instance is created each time and the previous one is never released.
+            // The previous instance is stopped and released, and a new one is created.
+            _case.stop(STOP_MODE.ALLOWFADEOUT);
+            _case.release();
             _case = RuntimeManager.CreateInstance(level);
             _case.start();
             _case.setParameterByName("QTE_Star", 1);
@@ -52,6 +54,7 @@ namespace _Project.Scripts.Sound
         public void RepLevel()
         {
             _case.stop(STOP_MODE.ALLOWFADEOUT);
+            _case.release();
             _case = RuntimeManager.CreateInstance(level);
             _case.start();
             _case.setParameterByName("QTE_Star", 1);

@@ -61,8 +61,8 @@ namespace _Project.Scripts.Common.EntryPoints
                     return;
                 }
                 escText.text=">";
-                await UniTask.Delay(200);
                 waitDel=true;
+                await UniTask.Delay(200);
                 Application.Quit();
                 escText.text="<<";
                 

@@ -2,9 +2,9 @@
 // a test registers by path (RuntimeManager.AddEvent: length in ms, looping, and for music its
 // spectrum over time). An EventInstance starts, stops, pauses, keeps its parameters, advances its
 // timeline with game time and reports its playback state; a released one is destroyed at the next
-// update once it is stopped. The master channel group's FFT DSP
-// answers parameter 4 with a DSP_PARAMETER_FFT in unmanaged memory, window size / 2 bins, summed
-// from the events playing. Creating an unknown event throws, as FMOD for Unity does.
+// update once it is stopped. The master channel group's FFT DSP answers parameter 4 with a
+// DSP_PARAMETER_FFT in unmanaged memory, window size / 2 bins, summed from the events playing.
+// Creating an unknown event throws, as FMOD for Unity does.
 using System;
 using System.Collections.Generic;
 using System.Linq;

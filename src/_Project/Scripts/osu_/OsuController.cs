@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using _Project.Scripts.Managers;
 using _Project.Scripts.osu_.Align;
 using _Project.Scripts.osu_.Hit;
@@ -156,7 +155,7 @@ namespace _Project.Scripts.osu_
             float[] desc = SoundManager.Instance.OsuCase.GetDesc();
 
             lenghtSlider.maxValue = desc[1];
-            lenghtMaxText.text = FormatTime((int)(desc[1])).ToString(CultureInfo.CurrentCulture);
+            lenghtMaxText.text = FormatTime((int)desc[1]);
             
             lenghtSlider.value = 0;
             
@@ -313,7 +312,7 @@ namespace _Project.Scripts.osu_
             }
         }
 
-        public async void SetReadSpectrum(bool read)
+        public void SetReadSpectrum(bool read)
         {
             disableBass = !read;
             disableSnare = !read;
@@ -391,7 +390,7 @@ namespace _Project.Scripts.osu_
             float[] desc = SoundManager.Instance.OsuCase.GetDesc();
             
             lenghtSlider.value = desc[0];
-            lenghtNowText.text = FormatTime((int)desc[0]).ToString(CultureInfo.CurrentCulture);
+            lenghtNowText.text = FormatTime((int)desc[0]);
 
             // desc[0] is the current position and desc[1] the length, both in milliseconds as
             // FormatTime reads them; reaching the end while running marks a pass.
@@ -422,8 +421,6 @@ namespace _Project.Scripts.osu_
             // has run out.
             if (_bassValue > bassTreshold && !_bassUsed && _hitDelay < 0f)
             {
-                _hitDelay = hitDelay;
-
                 _hitDelay = hitDelay; _hitCounts++;
                 
                 Vector3 localPos = positioner.GetNextPosition();

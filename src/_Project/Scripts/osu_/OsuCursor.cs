@@ -33,13 +33,13 @@ namespace _Project.Scripts.osu_
                 click.Play();
                 // Each click chains three scale tweens: squash to 0.86, overshoot to 1.032, then
                 // settle back to 1, about 0.17 s in total.
-                DG.Tweening.ShortcutExtensions.DOScale(transform, 0.86f, 0.052f).SetEase(DG.Tweening.Ease.OutQuad).OnComplete(
+                transform.DOScale(0.86f, 0.052f).SetEase(Ease.OutQuad).OnComplete(
                     () =>
                     {
-                        DG.Tweening.ShortcutExtensions.DOScale(transform, 1.032f, 0.07f).SetEase(DG.Tweening.Ease.OutBack).OnComplete(
+                        transform.DOScale(1.032f, 0.07f).SetEase(Ease.OutBack).OnComplete(
                             () =>
                             {
-                                DG.Tweening.ShortcutExtensions.DOScale(transform, 1f, 0.046f).SetEase(DG.Tweening.Ease.OutQuad);
+                                transform.DOScale(1f, 0.046f).SetEase(Ease.OutQuad);
                             });
                     });
             }

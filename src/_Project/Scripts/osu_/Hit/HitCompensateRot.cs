@@ -14,7 +14,7 @@ namespace _Project.Scripts.osu_.Hit
         /// </summary>
         public void Compensate()
         {
-            (compensate).ForEach(rect => rect.rotation = Quaternion.Euler(0,0,0));
+            compensate.ForEach(rect => rect.rotation = Quaternion.identity);
         }
     }
 }

@@ -83,8 +83,7 @@ namespace _Project.Scripts.osu_.Hit
             {
                 await UniTask.Delay(TimeSpan.FromSeconds(0.2f));
             }
-            _paceScaleTween.Kill()
-                ;
+            _paceScaleTween.Kill();
             pace.DOScale(pace.localScale.x * 1.02f, 0.2f).SetEase(Ease.OutSine);
             _run = false;
 

@@ -42,13 +42,13 @@ namespace _Project.Scripts.Sound
 
         public float[] GetDesc()
         {
-            _case.getTimelinePosition(out var desc);
-            _case.getDescription(out var e);
-            e.getLength(out var length);
+            _case.getTimelinePosition(out var position);
+            _case.getDescription(out var description);
+            description.getLength(out var length);
             // Divides the timeline position in ms by the length. A zero-length event gives NaN or
             // infinity.
-            var ratio = (float)desc / (float)length;
-            return new[] { (float)desc, (float)length, ratio };
+            var ratio = (float)position / length;
+            return new float[] { position, length, ratio };
         }
 
         public void RepLevel()

@@ -35,31 +35,31 @@ public class UITilt : MonoBehaviour {
 		if (chto) {
 
 			// Needs at least four entries. The offset grows with Time.time and never resets.
-			var texn = chtoRaw[0].uvRect;
-			texn.position = new Vector2(chtoDir.x * chtoSpeed * Time.time, chtoDir.y * chtoSpeed * Time.time);
-			chtoRaw[0].uvRect = texn;
+			var uv = chtoRaw[0].uvRect;
+			uv.position = new Vector2(chtoDir.x * chtoSpeed * Time.time, chtoDir.y * chtoSpeed * Time.time);
+			chtoRaw[0].uvRect = uv;
 
-			texn = chtoRaw[1].uvRect;
-			texn.position = new Vector2(chtoDir.x * chtoSpeed * Time.time, chtoDir.y * chtoSpeed * Time.time);
-			chtoRaw[1].uvRect = texn;
+			uv = chtoRaw[1].uvRect;
+			uv.position = new Vector2(chtoDir.x * chtoSpeed * Time.time, chtoDir.y * chtoSpeed * Time.time);
+			chtoRaw[1].uvRect = uv;
 
-			texn = chtoRaw[2].uvRect;
-			texn.position = new Vector2(chtoDir.x * chtoSpeed * Time.time, chtoDir.y * chtoSpeed * Time.time);
-			chtoRaw[2].uvRect = texn;
+			uv = chtoRaw[2].uvRect;
+			uv.position = new Vector2(chtoDir.x * chtoSpeed * Time.time, chtoDir.y * chtoSpeed * Time.time);
+			chtoRaw[2].uvRect = uv;
 
-			texn = chtoRaw[3].uvRect;
-			texn.position = new Vector2(chtoDir.x * chtoSpeed * Time.time, chtoDir.y * chtoSpeed * Time.time);
-			chtoRaw[3].uvRect = texn;
+			uv = chtoRaw[3].uvRect;
+			uv.position = new Vector2(chtoDir.x * chtoSpeed * Time.time, chtoDir.y * chtoSpeed * Time.time);
+			chtoRaw[3].uvRect = uv;
 
 		}
 
 
 		// current - half screen / screen width
 		Vector2 curr = Input.mousePosition;
-		Vector2 ss = new Vector2((float)Screen.width / 2f, (float)Screen.height / 2f);
+		Vector2 halfScreen = new Vector2(Screen.width / 2f, Screen.height / 2f);
 		// Both axes divide by width, so the offset keeps the screen's aspect. With a width of 1920
 		// and the mouse at the right edge, cip.x is 0.5.
-		Vector2 cip = (curr - ss) / Screen.width;
+		Vector2 cip = (curr - halfScreen) / Screen.width;
 
 		float x = cip.y * tilt;
 		float y = - cip.x * tilt;

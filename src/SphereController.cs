@@ -252,7 +252,7 @@ public class SphereController : MonoBehaviour
 
             // Saturation is pushed to full, and brightness is left as it was.
             s = 1f;   // máxima saturación
-            v = Mathf.Clamp01(v * 1.0f);
+            v = Mathf.Clamp01(v);
 
             return Color.HSVToRGB(h, s, v);
         }
